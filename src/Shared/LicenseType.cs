@@ -1,0 +1,8 @@
+namespace Bralerio.Shared.VMGold
+{
+	public enum LicenseType
+	{
+		Demo,
+		Licensed
+	}
+}

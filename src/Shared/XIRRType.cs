@@ -1,0 +1,8 @@
+namespace Bralerio.Shared.VMGold.MI
+{
+	public enum XIRRType
+	{
+		Group,
+		Member
+	}
+}
