@@ -11,7 +11,8 @@ using Xunit;
 
 namespace Bralerio.AppServices.Tests
 {
-	// Jobs 1 to 7 of CommonLibBL through CommonLibBridge, and the bridges' error paths.
+	// Company settings, licence data, backups, menus, imports and report schedules through
+	// CommonLibBridge, and the bridges' error paths.
 	public class CommonLibTests
 	{
 		[Fact]

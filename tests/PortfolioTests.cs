@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Bralerio.AppServices.Tests
 {
-	// Jobs 8 to 12 of CommonLibBL through CommonLibBridge.
+	// NAVs, products, policies, commission, groups and LIC benefits through CommonLibBridge.
 	public class PortfolioTests
 	{
 		[Fact]

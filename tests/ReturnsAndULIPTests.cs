@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Bralerio.AppServices.Tests
 {
-	// Job 13 through CommonLibBridge, jobs 14 to 16 through ULIPCalculatorBridge.
+	// XIRR returns through CommonLibBridge; charges, benefit illustration and fund performance
+	// through ULIPCalculatorBridge.
 	public class ReturnsAndULIPTests
 	{
 		private static readonly DateTime Till = new DateTime(2026, 1, 1);
